@@ -1,0 +1,197 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Collections.Generic;
+using System.Configuration;
+using WebSocketSharp;
+using WebSocketSharp.Server;
+
+namespace WebSocketEventTransmitterServer
+{
+    public delegate void Callback(string url, string s);
+
+    public class Server : IDisposable
+    {
+        private string url;
+        private HttpServer server;
+        private Dictionary<string, Callback> callbacks;
+        private StreamWriter swSend;
+        private StreamWriter swRecieve;
+
+        public Server(string _url, Dictionary<string, Callback> _callbacks)
+        {
+            url = _url;
+            server = new HttpServer(url);
+            callbacks = _callbacks;
+        }
+
+        public void Start()
+        {
+            server.RootPath = ConfigurationManager.AppSettings["DocumentRootPath"];
+            server.OnGet += (sender, e) => {
+                var req = e.Request;
+                var res = e.Response;
+
+                // RawUrl keeps any query string, so "/a.html?x=1" looks for a file of that exact
+                // name and ends in 404.
+                var path = req.RawUrl;
+                if (path == "/")
+                    path += "index.html";
+
+                var filePath = createFilePath(server.RootPath, path);
+                byte[] contents;
+                if (!tryReadFile(filePath, out contents))
+                {
+                    res.StatusCode = 404;
+                    return;
+                }
+
+                // Other extensions are still served, with no content type set.
+                if (filePath.EndsWith(".html"))
+                {
+                    res.ContentType = "text/html";
+                    res.ContentEncoding = Encoding.UTF8;
+                }
+                else if (filePath.EndsWith(".js"))
+                {
+                    res.ContentType = "application/javascript";
+                    res.ContentEncoding = Encoding.UTF8;
+                }
+
+                res.WriteContent(contents);
+            };
+
+            // The factory runs once per new session and reads swRecieve at that moment, so
+            // sessions opened after the log writers below exist get them; the field is still null
+            // while Start runs, since logging is set up after this line.
+            server.AddWebSocketService<Echo>(
+                "/Echo",
+                () => new Echo(url, callbacks, swRecieve)
+                );
+
+            // Logging is optional: both writers stay null unless the variable names an existing
+            // directory; files are opened in append mode.
+            var logpath = Environment.GetEnvironmentVariable("ELY_SC_LOG_DIR");
+            if (logpath != null && Directory.Exists(logpath))
+            {
+                swSend = new StreamWriter(Path.Combine(logpath, "send.log"), true);
+                swRecieve = new StreamWriter(Path.Combine(logpath, "recieve.log"), true);
+            }
+
+            server.Start();
+        }
+
+        public void Dispose()
+        {
+            // Writers are closed before the server stops, so a message arriving in between could
+            // hit a closed writer.
+            if (swSend != null) swSend.Close();
+            if (swRecieve != null) swRecieve.Close();
+            server.Stop();
+        }
+
+        private string createFilePath(string rootPath, string relativePath)
+        {
+            // Leading separators are stripped so the result has exactly one '/' between root and
+            // relative part, e.g. root "C:\www" and "/js/a.js" give "C:/www/js/a.js".
+            relativePath = relativePath.TrimStart(new[] { '/', '\\' });
+
+            var sb = new StringBuilder(rootPath, 32);
+            return sb.AppendFormat("/{0}", relativePath).
+                      ToString().Replace('\\', '/');
+        }
+
+        private bool tryReadFile(string path, out byte[] contents)
+        {
+            if (path == null)
+                throw new ArgumentNullException("path");
+
+            if (path.Length == 0)
+                throw new ArgumentException("An empty string.", "path");
+
+            // Any ".." anywhere in the path throws rather than returning false, so the OnGet
+            // handler lets the exception escape instead of answering 404.
+            if (path.IndexOf("..") > -1)
+                throw new ArgumentException("It contains '..'.", "path");
+
+            contents = null;
+
+            if (!File.Exists(path))
+                return false;
+
+            try
+            {
+                contents = File.ReadAllBytes(path);
+            }
+            catch
+            {
+                return false;
+            }
+
+            return true;
+        }
+
+        public void SendMessage(string msg)
+        {
+            // The indexer result is checked for null before broadcasting; a message is logged only
+            // when the "/Echo" service is found.
+            var host = server.WebSocketServices["/Echo"];
+            if (host != null)
+            {
+                if (swSend != null) swSend.WriteLine(msg);
+                host.Sessions.Broadcast(msg);
+            }
+        }
+    }
+
+    public class Echo : WebSocketBehavior
+    {
+        private string url;
+        private Dictionary<string, Callback> callbacks;
+        private StreamWriter swRecieve;
+
+        public Echo(string _url, Dictionary<string, Callback> _callbacks, StreamWriter sw)
+        {
+            url = _url;
+            callbacks = _callbacks;
+            swRecieve = sw;
+        }
+
+        protected override void OnMessage (MessageEventArgs e)
+        {
+            if(swRecieve!=null) swRecieve.WriteLine(e.Data);
+            // Throws KeyNotFoundException when the dictionary has no "OnMessage" entry; the same
+            // holds for the client handler.
+            callbacks["OnMessage"](url, e.Data);
+        }
+    }
+    public class Client : IDisposable
+    {
+        private string url;
+        private WebSocket ws;
+        private Dictionary<string, Callback> callbacks;
+
+        public Client(string _url, Dictionary<string, Callback> _callbacks)
+        {
+            url = _url;
+            callbacks = _callbacks;
+            ws = new WebSocket(url + "/Echo");
+            var tmp = ws.IsAlive;
+            ws.Connect();
+            tmp = ws.IsAlive;
+            // The handler is attached after Connect, so a message arriving right after the
+            // handshake may not reach the callback.
+            ws.OnMessage += (sender, e) => { callbacks["OnMessage"](url, e.Data); };
+        }
+
+        public void Dispose()
+        {
+            ws.Close();
+        }
+
+        public void SendMessage(string msg)
+        {
+            ws.Send(msg);
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using SCSettings;
+
+namespace SCSettings
+{
+    /// <summary>
+    /// preference.json
+    /// </summary>
+    internal class PreferenceFile
+    {
+        /// <summary>
+        /// シナリオディレクトリのパス
+        /// </summary>
+        [JsonProperty(PropertyName = "ScenarioDirectory")]
+        public String ScenarioDirectory { get; set; }
+
+        /// <summary>
+        /// ワーキングディレクトリのパス
+        /// </summary>
+        [JsonProperty(PropertyName = "WorkingDirectory")]
+        public String WorkingDirectory { get; set; }
+
+        /// <summary>
+        /// CAD設定リスト
+        /// </summary>
+        [JsonProperty(PropertyName = "CadConfigurationList")]
+        public CadConfiguration[] CadConfigurationList { get; set; }
+
+        /// <summary>
+        /// CADのID別デフォルトバージョン。"CadIdToDefaultCadVersion":{"ID":"Version", ... }
+        /// </summary>
+        [JsonProperty(PropertyName = "CadIdToDefaultCadVersion")]
+        public Dictionary<string, string> CadIdToDefaultVersion { get; set; }
+
+        /// <summary>
+        /// コンポートネントタイムアウト
+        /// </summary>
+        [JsonProperty(PropertyName = "ComponentTimeout")]
+        public Int32 ComponentTimeout { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Solrevio.Model
+{
+    public class InstalledService
+    {
+        public string ServiceId { get; set; }
+        
+        public string CadVersion { get; set; }
+    }
+}
