@@ -31,6 +31,14 @@ namespace ScenarioParser
         //==============================================================================
         #region 初期化
 
+        /// <summary>
+        /// Registers the code-page encodings, which .NET offers only after this call, so that Ruby
+        /// scripts can be read in the ANSI code page.
+        /// </summary>
+        static Parser()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
 
         /// <summary>
         /// コンストラクタ
