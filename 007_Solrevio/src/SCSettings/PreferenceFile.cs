@@ -39,5 +39,23 @@ namespace SCSettings
         /// </summary>
         [JsonProperty(PropertyName = "ComponentTimeout")]
         public Int32 ComponentTimeout { get; set; }
+
+        /// <summary>
+        /// ライセンスファイルのパス
+        /// </summary>
+        [JsonProperty(PropertyName = "LicenseFile")]
+        public String LicenseFile { get; set; }
+
+        /// <summary>
+        /// シナリオフォルダリスト
+        /// </summary>
+        [JsonProperty(PropertyName = "ScenarioFolderList")]
+        public UserSettings.ScenarioFolder[] ScenarioFolderList { get; set; }
+
+        /// <summary>
+        /// ジョブに渡す環境変数の設定テキスト
+        /// </summary>
+        [JsonProperty(PropertyName = "EnvironmentVariables")]
+        public String EnvironmentVariables { get; set; }
     }
 }

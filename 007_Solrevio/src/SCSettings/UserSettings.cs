@@ -485,8 +485,7 @@ namespace SCSettings
                 return false;
             }
 
-            // This returns true even when deserialization fails, leaving loadSettings null.
-            return true;
+            return loadSettings != null;
         }
 
         /// <summary>
