@@ -56,8 +56,9 @@ namespace ExecutorService
                 stream.Connect(_connectionTimeoutMil);
                 writer.Write(request);
                 writer.Flush();
-                // Waits until the server has read the request before reading the reply or closing.
-                stream.WaitForPipeDrain();
+                // On Windows, waits until the server has read the request before reading the reply
+                // or closing; other platforms do not support the wait.
+                if (OperatingSystem.IsWindows()) { stream.WaitForPipeDrain(); }
 
                 if (sync)
                 {
