@@ -60,6 +60,7 @@ class WorkerNode:
 
 
 class Handler(BaseHTTPRequestHandler):
+    protocol_version = "HTTP/1.1"
     node = None
 
     def answer(self, code, body):
