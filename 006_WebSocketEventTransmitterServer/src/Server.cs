@@ -27,7 +27,7 @@ namespace WebSocketEventTransmitterServer
 
         public void Start()
         {
-            server.RootPath = ConfigurationManager.AppSettings["DocumentRootPath"];
+            server.DocumentRootPath = ConfigurationManager.AppSettings["DocumentRootPath"];
             server.OnGet += (sender, e) => {
                 var req = e.Request;
                 var res = e.Response;
@@ -38,7 +38,7 @@ namespace WebSocketEventTransmitterServer
                 if (path == "/")
                     path += "index.html";
 
-                var filePath = createFilePath(server.RootPath, path);
+                var filePath = createFilePath(server.DocumentRootPath, path);
                 byte[] contents;
                 if (!tryReadFile(filePath, out contents))
                 {

@@ -1,0 +1,1 @@
+var socket = new WebSocket("ws://" + location.host + "/Echo");
