@@ -60,7 +60,9 @@ namespace Tests
             ],
             "component_instances": [
               { "name": "Mesh1", "component": "mesher", "parameters": [{ "key": "size", "value": "2" }] },
-              { "name": "Convert1", "component": "converter", "parameters": [{ "key": "tolerance", "value": "0.01" }, { "key": "unit", "value": "mm" }] }
+              { "name": "Convert1", "component": "converter", "parameters": [{ "key": "tolerance", "value": "0.01" }, { "key": "unit", "value": "mm" }],
+                "sub_component_instances": [{ "name": "repair-1", "sub_process": "repair",
+                  "parameters": [{ "key": "level", "value": "3" }, { "key": "mode", "value": "it's quick" }] }] }
             ]
           }],
           "i18n": { "ja": {}, "en": { "title": "Meshing" } }
@@ -77,6 +79,10 @@ namespace Tests
             "component0['cadfile'] = config['inputfile']\n" +
             "component0['tolerance'] = '0.01'\n" +
             "component0['unit'] = 'mm'\n" +
+            "component0['Process'].add 'repair', {\n" +
+            "'level' => '3',\n" +
+            "'mode' => 'it\\'s quick'\n" +
+            "}\n" +
             "component0.execute\n" +
             "component1['stlfile'] = component0['outputfile']\n" +
             "component1['size'] = '2'\n" +
@@ -162,7 +168,9 @@ namespace Tests
                 "component['$HEALER_gap'] = '0.5'\n" +
                 "component['$HEALER_mode'] = 'fast'\n" +
                 "component.set_environment_variable('LICENSE_HOST', 'local\\'host')\n" +
-                "component['Process'].add 'repair', {'level' => '3'}\n" +
+                "component['Process'].add 'repair', {\n" +
+                "'level' => '3'\n" +
+                "}\n" +
                 "component.execute\n" +
                 "if component.result == :Success\n" +
                 "  task_name = File.basename(__FILE__, '.rb')\n" +
@@ -230,11 +238,14 @@ namespace Tests
             Assert.True(parameters["tolerance"].Is_mandatory);
             Assert.False(parameters["unit"].Is_mandatory);
             Assert.True(parameters["size"].Is_mandatory);
+            var repair = scenario.Component_instances.Single(c => c.Name == "component0").Sub_component_instances.Single();
+            Assert.Equal(("repair-1", "repair"), (repair.Name, repair.Sub_process));
+            Assert.Equal(new[] { ("level", "3", true), ("mode", "it's quick", false) }, repair.Parameters.Select(p => (p.Key, p.Value, p.Is_mandatory)));
             Assert.Equal(new[] { "ScenarioInput-1", "ScenarioOutput-1", "component0", "component1" }, scenario.Nodes.Select(n => n.Ref_id));
         }
 
         [Fact]
-        public void ScriptWithSubProcessAndCheckerLinesBuildsScenarioJson()
+        public void ScriptWithCheckerLinesBuildsScenarioJson()
         {
             var script = WriteScript(
                 "require 'canvas'\n" +
@@ -244,10 +255,6 @@ namespace Tests
                 "  check = session.create_component('enfchecker')\n" +
                 "  conv = session.create_component(\"converter\")\n" +
                 "  conv['cadfile'] = config['inputfile2']\n" +
-                "  conv['Process'].add 'repair', {\n" +
-                "    'level' => '3'\n" +
-                "    'mode' => 'quick'\n" +
-                "  }\n" +
                 "  conv.execute\n" +
                 "  check['meshfile'] = conv['anything']\n" +
                 "  check['strict'] = 'yes'\n" +
@@ -267,9 +274,6 @@ namespace Tests
             var checker = scenario.Component_instances.Single(c => c.Name == "check");
             Assert.Equal(new[] { "strict", "checker_setting_text" }, checker.Parameters.Select(p => p.Key));
             Assert.Equal("max_angle=30\n", checker.Parameters.Last().Value);
-            var repair = scenario.Component_instances.Single(c => c.Name == "conv").Sub_component_instances.Single();
-            Assert.Equal(("repair-1", "repair"), (repair.Name, repair.Sub_process));
-            Assert.Equal(new[] { true, false }, repair.Parameters.Select(p => p.Is_mandatory));
             Assert.Equal("text/plain", scenario.Scenario_outputs.Single().Media_type);
         }
 

@@ -184,9 +184,9 @@ namespace ScenarioParser
         }
 
         /// <summary>
-        /// Writes a hash literal on one line. Entries with empty keys are dropped, and commas are
-        /// placed only between the entries kept. The parser's process name reading depends on the
-        /// ['Process'].add marker.
+        /// Writes a hash literal with one entry per line, the form the parser reads back. Entries
+        /// with empty keys are dropped, and commas are placed only between the entries kept. The
+        /// parser's process name reading depends on the ['Process'].add marker.
         /// </summary>
         public bool AddSubProcess(string name, string process, Dictionary<string, string> parameter)
         {
@@ -195,7 +195,7 @@ namespace ScenarioParser
                 return false;
             }
             Script.AppendFormat("{0}['Process'].add '{1}', ", GetId(name), process);
-            Script.Append("{");
+            Script.Append("{\n");
             bool isFirst = true;
             foreach (var keyAndVal in parameter)
             {
@@ -205,7 +205,7 @@ namespace ScenarioParser
                 }
                 if(!isFirst)
                 {
-                    Script.Append(",");
+                    Script.Append(",\n");
                 }
                 else
                 {
@@ -213,7 +213,7 @@ namespace ScenarioParser
                 }
                 Script.AppendFormat("'{0}' => '{1}'", keyAndVal.Key, StringifySingleQuotedStringLiteral(keyAndVal.Value));
             }
-            Script.Append("}\n");
+            Script.Append("\n}\n");
             return true;
         }
         public bool AddExecute(string name)

@@ -182,7 +182,7 @@ namespace ScenarioParser
                 {
                     continue;
                 }
-                // Inside an open process hash, which the builder normally writes on one line, each
+                // Inside an open process hash, which the builder writes one entry per line, each
                 // line is read as a key and value until a line of just "}".
                 if (subInfoOfAdd != null)
                 {
