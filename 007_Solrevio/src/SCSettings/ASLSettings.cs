@@ -12,7 +12,7 @@ namespace SCSettings
         /// </summary>
         public static string GetInstallDirectory()
         {
-            return Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(CommonUtilHelper.BinDirectory));
+            return Path.GetDirectoryName(PathHelper.TrimEndingDirectorySeparator(CommonUtilHelper.BinDirectory));
         }
 
         public static string GetComponentModuleDirectory()
