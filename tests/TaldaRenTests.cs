@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using TaldaRen;
 using TaldaRenWrapper;
 using Xunit;
@@ -31,6 +32,22 @@ namespace Tests
             Assert.Equal("solver", info.ServiceList[0].Type);
             Assert.Null(info.ServiceList[0].CadVersion);
             Assert.Equal("2024", info.ServiceList[1].CadVersion);
+
+            // Called from a thread whose context runs no posted work, as a busy UI thread.
+            var connected = false;
+            var caller = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new BlockedContext());
+                connected = provider.Connect(out _);
+            }) { IsBackground = true };
+            caller.Start();
+            Assert.True(caller.Join(10000));
+            Assert.True(connected);
+        }
+
+        private class BlockedContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) { }
         }
 
         [Fact]
@@ -87,6 +104,13 @@ namespace Tests
             Assert.Equal("part", File.ReadAllText(Path.Combine(to, "sub", "part.dat")));
             Assert.False(File.Exists(Path.Combine(to, "skip.void")));
             Assert.False(File.Exists(Path.Combine(to, "run.log")));
+
+            // A job with only its main file gets no map of other files from the node.
+            var alone = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(alone, "result.dat"), "alone");
+            var aloneTo = Directory.CreateTempSubdirectory().FullName;
+            Assert.True(provider.CopyResultTo(provider.Enqueue(Job("mesher", alone), out _), aloneTo, out _));
+            Assert.Equal("alone", File.ReadAllText(Path.Combine(aloneTo, "result.dat")));
 
             Assert.False(provider.CopyResultTo("no-such-uuid", to, out _));
             Assert.False(provider.OutputTopFilePath("no-such-uuid", out top, out _));

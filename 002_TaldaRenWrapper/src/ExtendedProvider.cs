@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TaldaRen;
@@ -198,7 +199,7 @@ namespace TaldaRenWrapper
                 }
 
                 // 副成果物をコピー
-                foreach (var otherFileGroup in result.KeyToOtherFilePath.Values)
+                foreach (var otherFileGroup in result.KeyToOtherFilePath?.Values ?? Enumerable.Empty<List<string>>())
                 {
                     // 副成果物を出力先にコピー
                     foreach (var otherFile in otherFileGroup.Select(path => Path.GetFullPath(path)))

@@ -193,7 +193,7 @@ namespace TaldaRen
             }
 
             var transaction = new HttpTransaction(HttpMethod.Get, uri, null);
-            return await Execute(transaction);
+            return await Execute(transaction).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace TaldaRen
             var body = parser.Stringify(request);
 
             var transaction = new HttpTransaction(HttpMethod.Post, uri, body);
-            return await Execute(transaction);
+            return await Execute(transaction).ConfigureAwait(false);
         }
 
         private async Task<Transaction> Execute(HttpTransaction transaction)
@@ -250,19 +250,19 @@ namespace TaldaRen
                 {
                     if (transaction.Method == HttpMethod.Get)
                     {
-                        res = await GetHttpClient(_requestTimeOutSecByUserInput).GetAsync(transaction.Request.Command);
+                        res = await GetHttpClient(_requestTimeOutSecByUserInput).GetAsync(transaction.Request.Command).ConfigureAwait(false);
                     }
                     else if (transaction.Method == HttpMethod.Post)
                     {
                         var data = new StringContent(transaction.Request.Content, Encoding.UTF8, "application/json");
-                        res = await httpClient.PostAsync(transaction.Request.Command, data);
+                        res = await httpClient.PostAsync(transaction.Request.Command, data).ConfigureAwait(false);
                     }
                     else
                     {
                         throw new NotSupportedException();
                     }
 
-                    resContentString = await res.Content.ReadAsStringAsync();
+                    resContentString = await res.Content.ReadAsStringAsync().ConfigureAwait(false);
 
                     // Retries only timeouts and 500/503/504; with _retryLimit 1 there are at most
                     // two attempts.

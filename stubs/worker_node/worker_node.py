@@ -55,8 +55,9 @@ class WorkerNode:
         top = [f for f in files if f not in logs and os.path.dirname(f) == os.path.normpath(workdir)]
         main = top[:1]
         others = [f for f in files if f not in logs and f not in main]
+        # A job with no other files answers without the otherfiles map.
         return {"mainfile": {"outputfile": main[0]} if main else {},
-                "otherfiles": {"outputfile": others}, "logfiles": {"logfile": logs}}
+                "otherfiles": {"outputfile": others} if others else None, "logfiles": {"logfile": logs}}
 
 
 class Handler(BaseHTTPRequestHandler):
