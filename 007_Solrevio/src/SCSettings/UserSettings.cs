@@ -498,7 +498,7 @@ namespace SCSettings
             {
                 if(ControllerSettings.Serialize(saveSettings, out var jsonData))
                 {
-                    StreamWriter file = new StreamWriter(filePath, false);
+                    using StreamWriter file = new StreamWriter(filePath, false);
                     file.Write(jsonData);
                     file.Close();
                 }
@@ -1083,8 +1083,7 @@ namespace SCSettings
 
             protected override bool IsEqualValue(ScenarioFolder[] value1, ScenarioFolder[] value2)
             {
-                // SequenceEqual throws if value1 is non-null and value2 is null.
-                return value1 != null ? value1.SequenceEqual(value2, new CompareScenarioFolder()) : value2 == null;
+                return value1 != null && value2 != null ? value1.SequenceEqual(value2, new CompareScenarioFolder()) : value1 == value2;
             }
         }
         #endregion

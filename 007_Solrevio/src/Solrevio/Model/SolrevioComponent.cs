@@ -73,13 +73,14 @@ namespace Solrevio.Model
 
         /// <summary>
         /// The getter rebuilds the entries every time it is read, and the setter ignores
-        /// assignments. Keys written by earlier reads stay in place, for example a Cad_Install_Dir
-        /// left over from a different CAD ID.
+        /// assignments. Keys written by earlier reads are cleared first, so none is left over from
+        /// a configuration that was replaced since.
         /// </summary>
         public IDictionary<string, string> ElybatchConfig
         {
             get
             {
+                _elybatchConfig.Clear();
                 if (_cadConfiguration != null && _solrevioConfiguration != null)
                 {
                     var cadId = _solrevioConfiguration.GuessCadIdByServiceId(_serviceId);

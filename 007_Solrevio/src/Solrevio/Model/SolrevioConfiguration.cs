@@ -103,8 +103,8 @@ namespace Solrevio.Model
         /// </summary>
         public string GuessCadIdByFile(string filePath)
         {
-            // The extension check here is case-sensitive and returns the first CAD listed for it,
-            // whereas GuessCadIdListByFile ignores case and collects every match.
+            // The extension check ignores case, as in GuessCadIdListByFile, but returns the first
+            // CAD listed for it, whereas GuessCadIdListByFile collects every match.
             var extension = Path.GetExtension(filePath);
             foreach (var item in ControllerSetting.CadList.Items)
             {
@@ -112,7 +112,7 @@ namespace Solrevio.Model
                 {
                     // Ext holds a comma-separated list with no leading dot, for example "prt,asm",
                     // so each entry gets a dot added before the comparison.
-                    if ("." + ext == extension)
+                    if (("." + ext).Equals(extension, StringComparison.OrdinalIgnoreCase))
                     {
                         return item.Id;
                     }

@@ -137,7 +137,7 @@ namespace Solrevio.Model.AdcSetting
                 settings.IndentChars = "  ";
                 settings.Encoding = Encoding.UTF8;
                 // Writes to the same language file that Deserialize reads. An empty resolved path
-                // makes XmlWriter.Create throw, and the catch only logs it.
+                // makes XmlWriter.Create throw; the catch logs it and throws it on to the caller.
                 using (XmlWriter writer = XmlWriter.Create(AdcSettingPath(lang), settings))
                 {
                     serializer.Serialize(writer, this);
@@ -146,6 +146,7 @@ namespace Solrevio.Model.AdcSetting
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                throw;
             }
         }
 
