@@ -152,6 +152,7 @@ namespace Tests
             Assert.Equal(template, mesh.Parameters["template"]);
             Assert.Equal(new[] { Path.Combine("files", "template.txt") }, mesh.InternalFiles["Mesh1template"]);
             Assert.Equal("template text", File.ReadAllText(template));
+            Assert.True(NewParser().GetScenarioComponentInfo(esa, baseDir, true, out _));
 
             // One component's own script: its inputs by config number, parameters, environment,
             // sub-process and the output path file.
@@ -206,6 +207,11 @@ namespace Tests
             Assert.False(NewParser().GetScenarioComponentInfo(esa, inner, true, out _));
             Assert.False(File.Exists(Path.Combine(baseDir, "Mesh1template", "template.txt")));
 
+            // An internal component with no definition, and a sub-process file that is not listed.
+            Assert.False(NewParser().GetScenarioComponentInfo(MakeEsa(FullScenario.Replace("\"healer\"", "\"painter\"")), baseDir, false, out _));
+            var unlisted = FullScenario.Replace("{ \"key\": \"level\", \"value\": \"3\" }", "{ \"key\": \"level\", \"value_ex\": { \"values\": [{ \"uid_type\": \"internal_files\", \"uid_ref\": \"f9\" }] } }");
+            Assert.False(NewParser().GetScenarioComponentInfo(MakeEsa(unlisted), baseDir, false, out _));
+
             // Without loaded component definitions an archive with components is refused.
             var unloaded = new Parser(new ComponentsParser.Parser(Path.Combine(baseDir, "none.json")));
             Assert.False(unloaded.GetScenarioComponentInfo(MakeEsa(TwoComponentScenario), baseDir, true, out _));
@@ -242,6 +248,11 @@ namespace Tests
             Assert.Equal(("repair-1", "repair"), (repair.Name, repair.Sub_process));
             Assert.Equal(new[] { ("level", "3", true), ("mode", "it's quick", false) }, repair.Parameters.Select(p => (p.Key, p.Value, p.Is_mandatory)));
             Assert.Equal(new[] { "ScenarioInput-1", "ScenarioOutput-1", "component0", "component1" }, scenario.Nodes.Select(n => n.Ref_id));
+
+            // The process hash written on the add line reads the same.
+            var oneLine = WriteScript(TwoComponentScript.Replace("{\n'level' => '3',\n'mode' => 'it\\'s quick'\n}", "{'level' => '3','mode' => 'it\\'s quick'}"));
+            Assert.Equal(0, parser.ConvertToEsa(oneLine, out var oneLineJson));
+            Assert.Equal(json, oneLineJson);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace ScenarioParser
@@ -221,6 +222,23 @@ namespace ScenarioParser
                             int nextProcessSubId = leftInfo.SubInfos.Count(subCompInfo => subCompInfo.Component == processName) + 1;
                             subInfoOfAdd = new ScenarioComponentInfo(processName + "-" + nextProcessSubId, processName);
                             leftInfo.SubInfos.Add(subInfoOfAdd);
+                            // A hash closed on this same line, as in {'a' => '1','b' => '2'}, is read
+                            // here; its entries are split at the commas between two quotes.
+                            string hashLine = trimedLine.TrimEnd();
+                            int hashIdx = hashLine.IndexOf("{");
+                            if (hashIdx != -1 && hashLine.EndsWith("}"))
+                            {
+                                foreach (string entry in Regex.Split(hashLine.Substring(hashIdx + 1, hashLine.Length - hashIdx - 2), "(?<=')\\s*,\\s*(?=')").Where(entry => entry.Trim().Length > 0))
+                                {
+                                    string key = GetLeftValue(entry);
+                                    if (string.IsNullOrEmpty(key))
+                                    {
+                                        return Error.ErrorType.Unsupported;
+                                    }
+                                    subInfoOfAdd.Parameters.Add(key, GetRightValue(entry));
+                                }
+                                subInfoOfAdd = null;
+                            }
                             continue;
                         }
                     }
@@ -395,7 +413,9 @@ namespace ScenarioParser
                 return null;
             }
             int startpos = idx + _processAddKey.Length;
-            return GetValue(trimedLine, startpos);
+            // The name ends before a parameter hash that starts on the same line.
+            int hashIdx = trimedLine.IndexOf("{", startpos);
+            return GetValue(hashIdx == -1 ? trimedLine : trimedLine.Substring(0, hashIdx), startpos);
         }
         /// <summary>
         /// Returns the text between the first quote found from iStartPos and the last quote of the

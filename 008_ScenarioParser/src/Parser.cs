@@ -94,11 +94,11 @@ namespace ScenarioParser
 
                         // Only the file name is kept, so every target lands directly in
                         // fileLocationDir. Two targets with the same file name map to the same
-                        // path. ExtractToFile does not overwrite, so the second one throws and the
-                        // method returns false.
+                        // path, and the later one replaces the earlier. A file left by an earlier
+                        // extraction into the same folder is overwritten.
                         string filePath = Path.Combine(fileLocationDir, Path.GetFileName(castedTarget));
 
-                        entry.ExtractToFile(filePath);
+                        entry.ExtractToFile(filePath, true);
                     }
                 }
             }
@@ -478,9 +478,13 @@ namespace ScenarioParser
                         #endregion
                     }
 
-                    ParseInternalComponents(info.Internal_component_instances, scenarioDefinition, esaPath, fileLocationBaseDir, withUnzip, ref compInfo);
+                    errorType = ParseInternalComponents(info.Internal_component_instances, scenarioDefinition, esaPath, fileLocationBaseDir, withUnzip, ref compInfo);
+                    if (errorType != Error.ErrorType.Success)
+                        return errorType;
 
-                    ParseSubComponents(info.Sub_component_instances, scenarioDefinition, esaPath, fileLocationBaseDir, withUnzip, ref compInfo);
+                    errorType = ParseSubComponents(info.Sub_component_instances, scenarioDefinition, esaPath, fileLocationBaseDir, withUnzip, ref compInfo);
+                    if (errorType != Error.ErrorType.Success)
+                        return errorType;
 
                     scenarioComponentInfos.Add(compInfo);
                 }
