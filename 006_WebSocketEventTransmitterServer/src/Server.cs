@@ -32,9 +32,8 @@ namespace WebSocketEventTransmitterServer
                 var req = e.Request;
                 var res = e.Response;
 
-                // RawUrl keeps any query string, so "/a.html?x=1" looks for a file of that exact
-                // name and ends in 404.
-                var path = req.RawUrl;
+                // The query string of RawUrl is dropped, so "/a.html?x=1" serves "/a.html".
+                var path = req.RawUrl.Split('?')[0];
                 if (path == "/")
                     path += "index.html";
 
@@ -83,11 +82,11 @@ namespace WebSocketEventTransmitterServer
 
         public void Dispose()
         {
-            // Writers are closed before the server stops, so a message arriving in between could
-            // hit a closed writer.
+            // The server stops before the writers are closed, so no session writes to a closed
+            // writer.
+            server.Stop();
             if (swSend != null) swSend.Close();
             if (swRecieve != null) swRecieve.Close();
-            server.Stop();
         }
 
         private string createFilePath(string rootPath, string relativePath)
@@ -109,12 +108,11 @@ namespace WebSocketEventTransmitterServer
             if (path.Length == 0)
                 throw new ArgumentException("An empty string.", "path");
 
-            // Any ".." anywhere in the path throws rather than returning false, so the OnGet
-            // handler lets the exception escape instead of answering 404.
-            if (path.IndexOf("..") > -1)
-                throw new ArgumentException("It contains '..'.", "path");
-
             contents = null;
+
+            // Any ".." anywhere in the path returns false, so the OnGet handler answers 404.
+            if (path.IndexOf("..") > -1)
+                return false;
 
             if (!File.Exists(path))
                 return false;
@@ -159,7 +157,8 @@ namespace WebSocketEventTransmitterServer
 
         protected override void OnMessage (MessageEventArgs e)
         {
-            if(swRecieve!=null) swRecieve.WriteLine(e.Data);
+            // Sessions run on their own threads and share the writer, so writes take turns.
+            if(swRecieve!=null) lock (swRecieve) swRecieve.WriteLine(e.Data);
             // Throws KeyNotFoundException when the dictionary has no "OnMessage" entry; the same
             // holds for the client handler.
             callbacks["OnMessage"](url, e.Data);
@@ -177,11 +176,11 @@ namespace WebSocketEventTransmitterServer
             callbacks = _callbacks;
             ws = new WebSocket(url + "/Echo");
             var tmp = ws.IsAlive;
+            // The handler is attached before Connect, so a message arriving right after the
+            // handshake reaches the callback.
+            ws.OnMessage += (sender, e) => { callbacks["OnMessage"](url, e.Data); };
             ws.Connect();
             tmp = ws.IsAlive;
-            // The handler is attached after Connect, so a message arriving right after the
-            // handshake may not reach the callback.
-            ws.OnMessage += (sender, e) => { callbacks["OnMessage"](url, e.Data); };
         }
 
         public void Dispose()
