@@ -15,8 +15,7 @@ namespace SCJsonParser
                     Directory.CreateDirectory(dirPath); 
                 }
 
-                // Without a using block, a failed Write leaves the stream open until finalization.
-                var writer = new StreamWriter(jsonFile, false);
+                using var writer = new StreamWriter(jsonFile, false);
                 writer.Write(jsonString);
                 writer.Close();
             }
