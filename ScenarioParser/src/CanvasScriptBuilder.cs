@@ -148,7 +148,7 @@ namespace ScenarioParser
         /// An empty key is skipped but still returns true, so callers do not treat it as a failure.
         /// Only the value is escaped.
         /// </summary>
-        public bool AddParamter(string name, string key, string value)
+        public bool AddParameter(string name, string key, string value)
         {
             if(string.IsNullOrEmpty(key))
             {

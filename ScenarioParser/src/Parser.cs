@@ -80,13 +80,13 @@ namespace ScenarioParser
                         // Archive entry names use forward slashes, so Windows-style separators are
                         // turned into "/" before the lookup. For example, ".\\data\\a.txt" becomes
                         // "data/a.txt".
-                        string castedTarget = target.Replace("\\", "/");
-                        if (castedTarget.StartsWith("./"))
-                            castedTarget = castedTarget.Substring(2);
+                        string entryName = target.Replace("\\", "/");
+                        if (entryName.StartsWith("./"))
+                            entryName = entryName.Substring(2);
 
                         // The lookup is by exact entry name, so a leading "./" has to be stripped
                         // first.
-                        ZipArchiveEntry entry = archive.GetEntry(castedTarget);
+                        ZipArchiveEntry entry = archive.GetEntry(entryName);
                         // A missing entry stops the loop and returns false. Files already
                         // extracted in this call are left in place.
                         if (entry == null)
@@ -96,7 +96,7 @@ namespace ScenarioParser
                         // fileLocationDir. Two targets with the same file name map to the same
                         // path, and the later one replaces the earlier. A file left by an earlier
                         // extraction into the same folder is overwritten.
-                        string filePath = Path.Combine(fileLocationDir, Path.GetFileName(castedTarget));
+                        string filePath = Path.Combine(fileLocationDir, Path.GetFileName(entryName));
 
                         entry.ExtractToFile(filePath, true);
                     }
@@ -837,7 +837,7 @@ namespace ScenarioParser
             }
 
             foreach (var param in compInfo.CollectParameter())
-                script.AddParamter(compInfo.Name, param.Key, param.Value);
+                script.AddParameter(compInfo.Name, param.Key, param.Value);
 
             foreach (var env in compInfo.EnvironmentVariables)
                 script.AddEnvironmentVariable(compInfo.Name, env.Key, env.Value);

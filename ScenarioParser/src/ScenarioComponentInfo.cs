@@ -153,11 +153,11 @@ namespace ScenarioParser
             }
 
                         
-            // AddParamter（設定値を追加していく）
+            // AddParameter（設定値を追加していく）
 
             foreach (var setting in CollectParameter())
             {
-                rubyBuilder.AddParamter(this.Name, setting.Key, setting.Value);
+                rubyBuilder.AddParameter(this.Name, setting.Key, setting.Value);
                 
             }
 
