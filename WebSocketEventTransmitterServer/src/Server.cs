@@ -16,7 +16,7 @@ namespace WebSocketEventTransmitterServer
         private HttpServer server;
         private Dictionary<string, Callback> callbacks;
         private StreamWriter swSend;
-        private StreamWriter swRecieve;
+        private StreamWriter swReceive;
 
         public Server(string _url, Dictionary<string, Callback> _callbacks)
         {
@@ -60,12 +60,12 @@ namespace WebSocketEventTransmitterServer
                 res.WriteContent(contents);
             };
 
-            // The factory runs once per new session and reads swRecieve at that moment, so
+            // The factory runs once per new session and reads swReceive at that moment, so
             // sessions opened after the log writers below exist get them; the field is still null
             // while Start runs, since logging is set up after this line.
             server.AddWebSocketService<Echo>(
                 "/Echo",
-                () => new Echo(url, callbacks, swRecieve)
+                () => new Echo(url, callbacks, swReceive)
                 );
 
             // Logging is optional: both writers stay null unless the variable names an existing
@@ -74,7 +74,7 @@ namespace WebSocketEventTransmitterServer
             if (logpath != null && Directory.Exists(logpath))
             {
                 swSend = new StreamWriter(Path.Combine(logpath, "send.log"), true);
-                swRecieve = new StreamWriter(Path.Combine(logpath, "recieve.log"), true);
+                swReceive = new StreamWriter(Path.Combine(logpath, "recieve.log"), true);
             }
 
             server.Start();
@@ -86,7 +86,7 @@ namespace WebSocketEventTransmitterServer
             // writer.
             server.Stop();
             if (swSend != null) swSend.Close();
-            if (swRecieve != null) swRecieve.Close();
+            if (swReceive != null) swReceive.Close();
         }
 
         private string createFilePath(string rootPath, string relativePath)
@@ -146,19 +146,19 @@ namespace WebSocketEventTransmitterServer
     {
         private string url;
         private Dictionary<string, Callback> callbacks;
-        private StreamWriter swRecieve;
+        private StreamWriter swReceive;
 
         public Echo(string _url, Dictionary<string, Callback> _callbacks, StreamWriter sw)
         {
             url = _url;
             callbacks = _callbacks;
-            swRecieve = sw;
+            swReceive = sw;
         }
 
         protected override void OnMessage (MessageEventArgs e)
         {
             // Sessions run on their own threads and share the writer, so writes take turns.
-            if(swRecieve!=null) lock (swRecieve) swRecieve.WriteLine(e.Data);
+            if(swReceive!=null) lock (swReceive) swReceive.WriteLine(e.Data);
             // Throws KeyNotFoundException when the dictionary has no "OnMessage" entry; the same
             // holds for the client handler.
             callbacks["OnMessage"](url, e.Data);
