@@ -69,7 +69,8 @@ namespace TaldaRen
             if (retryLimit < 0)
                 _retryLimit = 0;
             else
-                _retryLimit = retryLimit; if (retryInterval < 0)
+                _retryLimit = retryLimit;
+            if (retryInterval < 0)
                 _retryIntervalSec = 0;
             else
                 _retryIntervalSec = retryInterval;
@@ -250,7 +251,7 @@ namespace TaldaRen
                 {
                     if (transaction.Method == HttpMethod.Get)
                     {
-                        res = await GetHttpClient(_requestTimeOutSecByUserInput).GetAsync(transaction.Request.Command).ConfigureAwait(false);
+                        res = await httpClient.GetAsync(transaction.Request.Command).ConfigureAwait(false);
                     }
                     else if (transaction.Method == HttpMethod.Post)
                     {
