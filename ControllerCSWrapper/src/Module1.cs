@@ -17,7 +17,6 @@ internal partial class Module1 {
     internal static unsafe bool ParseJobExecuteResult(std.Block32B* sJsonString, void** result) {
         string jsonString = nl(sJsonString);
         System.IntPtr parsed;
-        parsed = default(System.IntPtr);
         if (!SCJsonParser.JobExecuteResultParser.Parse(jsonString, out parsed)) {
             return false;
         }

@@ -358,8 +358,6 @@ namespace SCJsonParser
                 return false;
             }
 
-            json = null;
-
             try
             {
                 json = JsonConvert.SerializeObject(EventInfo);

@@ -785,13 +785,11 @@ namespace ScenarioParser
             if (alreadyAddedNames.Contains(compInfo.Name))
                 return;
 
-            var notAddedInfos = new List<ScenarioComponentInfo>();
             foreach (var prevName in compInfo.PrevNames)
             {
                 // First throws if a predecessor name has no component. ConvertToRuby catches that
                 // and returns false.
                 var prevInfo = allCompInfos.First(info => info.Name == prevName);
-                notAddedInfos.Add(prevInfo);
                 if (alreadyAddedNames.Contains(prevName))
                     continue;
 

@@ -17,20 +17,17 @@ namespace TaldaRenWrapper
 
         public bool DeleteComponent(string componentUuid, out TaldaRen.Transaction transactionLog)
         {
-            var success = _provider.DeleteComponent(componentUuid, out transactionLog);
-            return success;
+            return _provider.DeleteComponent(componentUuid, out transactionLog);
         }
 
         public string Enqueue(TaldaRen.EnqueueInfo enqueueInfo, out TaldaRen.Transaction transactionLog)
         {
-            var componentUuid = _provider.Enqueue(enqueueInfo, out transactionLog);
-            return componentUuid;
+            return _provider.Enqueue(enqueueInfo, out transactionLog);
         }
 
         public bool Cancel(string[] componentUuids, out TaldaRen.Transaction transactionLog)
         {
-            var retVal = _provider.Terminate(componentUuids, out transactionLog);
-            return retVal;
+            return _provider.Terminate(componentUuids, out transactionLog);
         }
 
         /// <summary>
@@ -53,8 +50,7 @@ namespace TaldaRenWrapper
 
         public bool FetchWork(string componentUuid, out TaldaRen.Transaction transactionLog)
         {
-            var retVal = _provider.FetchWork(componentUuid, out transactionLog);
-            return retVal;
+            return _provider.FetchWork(componentUuid, out transactionLog);
         }
 
         /// <summary>
