@@ -267,15 +267,15 @@ namespace ScenarioParser
                         }
                         continue;
                     }
-                    string rightVal2 = GetRightValue(trimedLine);
+                    string valueKey = GetRightValue(trimedLine);
                     // Only config keys starting with inputfile are accepted as config inputs.
                     if (rightName == "config")
                     {
-                        if (string.IsNullOrEmpty(rightVal2))
+                        if (string.IsNullOrEmpty(valueKey))
                         {
                             return Error.ErrorType.SyntaxError;
                         }
-                        if (!rightVal2.StartsWith("inputfile"))
+                        if (!valueKey.StartsWith("inputfile"))
                         {
                             return Error.ErrorType.Unsupported;
                         }
@@ -293,22 +293,22 @@ namespace ScenarioParser
 
                         rightInfo.IsScenarioOutput = false;
                         {
-                            string tmpOutputKey = null;
+                            string definedOutputKey = null;
                             // When the component definition declares an output key, it replaces
                             // the key written in the script.
-                            if (ComponentParser.GetOutputKey(rightInfo.Component, out tmpOutputKey))
+                            if (ComponentParser.GetOutputKey(rightInfo.Component, out definedOutputKey))
                             {
-                                rightVal2 = tmpOutputKey;
+                                valueKey = definedOutputKey;
                             }
                         }
-                        rightInfo.OutputKey = rightVal2;
+                        rightInfo.OutputKey = valueKey;
                     }
-                    string leftKey2 = GetLeftValue(trimedLine);
-                    if (string.IsNullOrEmpty(leftKey2))
+                    string inputKey = GetLeftValue(trimedLine);
+                    if (string.IsNullOrEmpty(inputKey))
                     {
                         return Error.ErrorType.Unsupported;
                     }
-                    leftInfo.InputInfos.Add(new ScenarioComponentInfo.InputInfo(leftKey2, rightName, rightVal2));
+                    leftInfo.InputInfos.Add(new ScenarioComponentInfo.InputInfo(inputKey, rightName, valueKey));
                 }
             }
             // A process hash that was never closed is a syntax error.
